@@ -608,7 +608,7 @@ namespace TaltaRa {
 
             }
 
-            return base.saved;
+            return saved;
         }
 
         /// <summary>
@@ -758,9 +758,12 @@ namespace TaltaRa {
             }
 
             // These two removals strip three characters from the end. For a last element ending in
-            // "}},/", the result ends in "}".
-            sbd.Remove(sbd.Length - 1, 1);
-            sbd.Remove(sbd.Length - 2, 2);
+            // "}},/", the result ends in "}". An empty list has no element to strip.
+            if (count > 0)
+            {
+                sbd.Remove(sbd.Length - 1, 1);
+                sbd.Remove(sbd.Length - 2, 2);
+            }
             sbd.Append("]");
 
             sbd.Append("</" + name +">");
