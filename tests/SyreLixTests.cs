@@ -40,7 +40,7 @@ namespace TaltaRa.Tests
             }
         }
 
-        private static Flow Run(Func<SyreLix, ControlInput> port, SyreLix unit, string name, object value, string path, string node, bool persistent, out ControlOutput next)
+        private static Flow Run(SyreLix unit, ControlInput port, ControlOutput expected, string name, object value, string path, string node, bool persistent)
         {
             var flow = new Flow();
             flow.SetValue(unit.path, path);
@@ -48,25 +48,22 @@ namespace TaltaRa.Tests
             flow.SetValue(unit.isPersistent, persistent);
             flow.SetValue(unit.theNames[0], name);
             flow.SetValue(unit.arguments[0], value);
-            next = flow.Invoke(port(unit));
+            Assert.Same(expected, flow.Invoke(port));
             return flow;
         }
 
-        private static ControlOutput Save(string name, object value, string path = "save", string node = "G", bool persistent = false)
+        private static void Save(string name, object value, string path = "save", string node = "G", bool persistent = false)
         {
             var unit = new SyreLix();
             unit.Define();
-            Run(u => u.enter, unit, name, value, path, node, persistent, out ControlOutput next);
-            Assert.Same(unit.saved, next);
-            return next;
+            Run(unit, unit.enter, unit.saved, name, value, path, node, persistent);
         }
 
         private static object Load(string name, string path = "save", string node = "G", bool persistent = false)
         {
             var unit = new SyreLix();
             unit.Define();
-            Flow flow = Run(u => u.Load, unit, name, null, path, node, persistent, out ControlOutput next);
-            Assert.Same(unit.exit, next);
+            Flow flow = Run(unit, unit.Load, unit.exit, name, null, path, node, persistent);
             return flow.GetValue(unit.argumentsOut[0]);
         }
 
