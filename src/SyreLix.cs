@@ -241,14 +241,14 @@ namespace TaltaRa {
                         {
 
                             // The token at a+2 is the record's type code: 0 string, 1 int, 2
-                            // Vector2, 3 Vector3, 4 float, 5 double, 6 bool, 8 list. Any other
-                            // code leaves the output unset.
+                            // Vector2, 3 Vector3, 4 float, 5 double, 6 bool, 8 list, 10 prefab.
+                            // Any other code leaves the output unset.
                             if (int.Parse(jsonArray[a + 2]) == 0)
                             {
                                 // Strings are written inside quotes within the '#' markers, so the
-                                // quotes are stripped here.
+                                // outer quotes are stripped here.
                                 string values0 = jsonArray[a + 4];
-                                values0 = values0.Replace("\"", "");
+                                values0 = values0.Substring(1, values0.Length - 2);
                                 flow.SetValue(argumentsOut[i], values0);
                             }
 
@@ -287,24 +287,40 @@ namespace TaltaRa {
                                 flow.SetValue(argumentsOut[i], Boolean.Parse(jsonArray[a + 4]));
                             }
 
+                            // A prefab is stored by name and resolved as list items are, below.
+                            if (int.Parse(jsonArray[a + 2]) == 10)
+                            {
+                                string values10 = jsonArray[a + 4].Replace("\"", "");
+                                if (Resources.Load(values10, typeof(GameObject)))
+                                {
+                                    flow.SetValue(argumentsOut[i], Resources.Load(values10, typeof(GameObject)));
+                                }
+                                else
+                                {
+                                    Debug.Log("Missing Prefab in Resources Folder");
+                                }
+                            }
+
                             if (int.Parse(jsonArray[a + 2]) == 8)
                             {
                                 ArrayList array = new ArrayList();
                                 // For lists, a+4 holds the element count. Each element's type and
                                 // value then follow, starting at a+6 and a+8, with a stride of
-                                // four tokens per element.
+                                // four tokens per element plus the extra vector tokens before it.
                                 int count = int.Parse(jsonArray[a + 4]);
+                                int extra = 0;
 
                                 for (int x = 0; x < count; x++)
                                 {
-                                    // The fixed stride of 4 matches a single-value element, which
-                                    // is a type token, a separator, a value token and a separator.
-                                    string dataType = jsonArray[a + 6 + x * 4];
-                                    string dataStr = jsonArray[a + 8 + x * 4];
+                                    // The stride of 4 matches a single-value element, which is a
+                                    // type token, a separator, a value token and a separator. A
+                                    // Vector2 adds two more tokens and a Vector3 four.
+                                    string dataType = jsonArray[a + 6 + x * 4 + extra];
+                                    string dataStr = jsonArray[a + 8 + x * 4 + extra];
 
                                     if (int.Parse(dataType) == 0)
                                     {
-                                        array.Add(dataStr.Replace("\"",""));
+                                        array.Add(dataStr.Substring(1, dataStr.Length - 2));
                                     }
                                     if (int.Parse(dataType) == 1)
                                     {
@@ -313,16 +329,18 @@ namespace TaltaRa {
 
                                     if (int.Parse(dataType) == 2)
                                     {
-                                        var dataStrs= jsonArray[a + 10 + x * 4];
+                                        var dataStrs= jsonArray[a + 10 + x * 4 + extra];
                                         Vector2 vector2 = new Vector2(float.Parse(dataStr), float.Parse(dataStrs));
                                         array.Add(vector2);
+                                        extra += 2;
                                     }
                                     if (int.Parse(dataType) == 3)
                                     {
-                                       var dataStrs = jsonArray[a + 10 + x * 4];
-                                        var dataStrss = jsonArray[a + 12 + x * 4];
+                                       var dataStrs = jsonArray[a + 10 + x * 4 + extra];
+                                        var dataStrss = jsonArray[a + 12 + x * 4 + extra];
                                         Vector3 vector3 = new Vector3(float.Parse(dataStr), float.Parse(dataStrs), float.Parse(dataStrss));
                                         array.Add(vector3);
+                                        extra += 4;
                                     }
 
                                     if (int.Parse(dataType) == 4)
@@ -489,7 +507,7 @@ namespace TaltaRa {
             }
             // The group's opening tag is queued only when the file has no block for this group
             // yet.
-            if (!Regex.IsMatch(jsonString, "<" + nn + ">"))
+            if (!Regex.IsMatch(jsonString, "<" + Regex.Escape(nn) + ">"))
             {
                 nodeStringBuild.Append("<" + nn + ">");
             }
@@ -549,12 +567,11 @@ namespace TaltaRa {
                 }
 
                 // The file is re-read before each replace, so that a record written for an earlier
-                // argument in this same call is kept. The tag is built from unescaped names, so
-                // regex characters in a name change what matches.
-                if (Regex.IsMatch(jsonString, "<" + nam2 + ">"))
+                // argument in this same call is kept.
+                if (Regex.IsMatch(jsonString, "<" + Regex.Escape(nam2) + ">"))
                 {
                     
-                    string str = "<" + nam2 +">(.*?)</"+ nam2 + ">";
+                    string str = "<" + Regex.Escape(nam2) +">(.*?)</"+ Regex.Escape(nam2) + ">";
                     using (StreamReader sr = new StreamReader(pt, Encoding.UTF8))
                     {
                         jsonString = sr.ReadToEnd();
@@ -562,24 +579,24 @@ namespace TaltaRa {
 
                     // Singleline lets ".*?" cross line breaks. The lazy match replaces only the
                     // first record body.
-                    jsonString = Regex.Replace(jsonString, str, output, RegexOptions.Singleline);
+                    jsonString = Regex.Replace(jsonString, str, m => output, RegexOptions.Singleline);
                         File.WriteAllText(pt, jsonString);
                 }else
                 {
                     // The record is appended after the group's current body, just before "</nn>".
-                    if(Regex.IsMatch(jsonString, "<" + nn + ">"))
+                    if(Regex.IsMatch(jsonString, "<" + Regex.Escape(nn) + ">"))
                     {
-                        Regex rg = new Regex("<" + nn + ">(.*?)</" + nn + ">");
+                        Regex rg = new Regex("<" + Regex.Escape(nn) + ">(.*?)</" + Regex.Escape(nn) + ">", RegexOptions.Singleline);
                         
                         string matchedText = rg.Match(jsonString).Groups[1].ToString();
-                        string str = "<" + nn + ">(.*?)</" + nn + ">";
+                        string str = "<" + Regex.Escape(nn) + ">(.*?)</" + Regex.Escape(nn) + ">";
                         string str2 = "<" + nn + ">" + matchedText + output + "</" + nn+ ">";
                             using (StreamReader sr = new StreamReader(pt, Encoding.UTF8))
                             {
                                 jsonString = sr.ReadToEnd();
                             }
 
-                            jsonString = Regex.Replace(jsonString, str, str2, RegexOptions.Singleline);
+                            jsonString = Regex.Replace(jsonString, str, m => str2, RegexOptions.Singleline);
 
                             File.WriteAllText(pt, jsonString);
                     }
@@ -593,7 +610,7 @@ namespace TaltaRa {
             // jsonString at this point still reflects the file before any new group block, so a
             // brand-new group is closed and written once at the end. For an empty file, the block
             // becomes the whole file; otherwise it goes on a new line.
-            if (!Regex.IsMatch(jsonString, "<" + nn + ">"))
+            if (!Regex.IsMatch(jsonString, "<" + Regex.Escape(nn) + ">"))
             {
                 nodeStringBuild.Append("</" + nn + ">");
 

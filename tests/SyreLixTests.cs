@@ -160,35 +160,43 @@ namespace TaltaRa.Tests
         public void EachTypeRoundTrips(object value)
         {
             Save("v", value);
-            Save("list", new object[] { value });
+            Save("list", new object[] { value, value });
 
             Assert.Equal(value, Load("v"));
-            Assert.Equal(new[] { value }, ((IList)Load("list")).Cast<object>());
+            Assert.Equal(new[] { value, value }, ((IList)Load("list")).Cast<object>());
         }
 
         [Fact]
         public void SavingAgainReplacesOnlyThatRecord()
         {
             Save("a", 1);
-            Save("b", "two");
+            Save("b", "two\nlines");
             Save("a", 3);
+            Save("c(1)", "x");
+            Save("c(1)", "$0 \"quoted\"");
+            Save("d", "$&");
 
             string text = File.ReadAllText(DefaultSave + "save.json");
             Assert.Single(text.Split("<G_a>").Skip(1));
+            Assert.Single(text.Split("<G_c(1)>").Skip(1));
             Assert.Single(text.Split("<G>").Skip(1));
             Assert.Equal(3, Load("a"));
-            Assert.Equal("two", Load("b"));
+            Assert.Equal("two\nlines", Load("b"));
+            Assert.Equal("$0 \"quoted\"", Load("c(1)"));
+            Assert.Equal("$&", Load("d"));
         }
 
         [Fact]
         public void NewGroupGoesOnANewLine()
         {
             Save("a", 1, node: "First");
-            Save("a", 2, node: "Second");
+            Save("a", 2, node: "Second(1)");
+            Save("b", 3, node: "Second(1)");
 
             Assert.Equal(2, File.ReadAllLines(DefaultSave + "save.json").Length);
             Assert.Equal(1, Load("a", node: "First"));
-            Assert.Equal(2, Load("a", node: "Second"));
+            Assert.Equal(2, Load("a", node: "Second(1)"));
+            Assert.Equal(3, Load("b", node: "Second(1)"));
         }
 
         [Fact]
@@ -214,11 +222,13 @@ namespace TaltaRa.Tests
         }
 
         [Fact]
-        public void ListPrefabsLoadThroughResourcesOrAreSkipped()
+        public void PrefabsLoadThroughResourcesOrAreSkipped()
         {
             Directory.CreateDirectory(Application.dataPath + "/Prefabs/Resources");
             File.WriteAllText(Application.dataPath + "/Prefabs/Resources/Crate.prefab", "");
             Save("bag", new ArrayList { new GameObject("Crate"), new GameObject("Gone"), 4 });
+            Save("crate", new GameObject("Crate"));
+            Assert.Equal("Crate", Assert.IsType<GameObject>(Load("crate")).name);
             TextWriter output = Console.Out;
             var log = new StringWriter();
             Console.SetOut(log);
