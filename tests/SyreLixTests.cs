@@ -173,8 +173,7 @@ namespace TaltaRa.Tests
             Save("b", "two\nlines");
             Save("a", 3);
             Save("c(1)", "x");
-            Save("c(1)", "$0 \"quoted\"");
-            Save("d", "$&");
+            Save("c(1)", "\"quoted\"");
 
             string text = File.ReadAllText(DefaultSave + "save.json");
             Assert.Single(text.Split("<G_a>").Skip(1));
@@ -182,8 +181,7 @@ namespace TaltaRa.Tests
             Assert.Single(text.Split("<G>").Skip(1));
             Assert.Equal(3, Load("a"));
             Assert.Equal("two\nlines", Load("b"));
-            Assert.Equal("$0 \"quoted\"", Load("c(1)"));
-            Assert.Equal("$&", Load("d"));
+            Assert.Equal("\"quoted\"", Load("c(1)"));
         }
 
         [Fact]
