@@ -447,7 +447,7 @@ namespace TaltaRa {
         /// </summary>
         public ControlOutput Enter(Flow flow)
         {
-            // nodeStringBuild collects every record that BuildJson or SerlizeListObject produces
+            // nodeStringBuild collects every record that BuildJson or SerializeList produces
             // during this call. It is written out only when the group block is missing.
             nodeStringBuild = new StringBuilder();
 
@@ -543,7 +543,7 @@ namespace TaltaRa {
                 {
                     IList arrays = (IList)values;
 
-                    output = SerlizeListObject((IEnumerable)values, arrays.Count, pt, 8, nam2, nn);
+                    output = SerializeList((IEnumerable)values, arrays.Count, pt, 8, nam2, nn);
                 }
                 if (values is GameObject)
                 {
@@ -633,7 +633,7 @@ namespace TaltaRa {
         /// removed. It also returns true when no "&lt;hashOfContents&gt;" block exists. Copies of
         /// the text before and after removal are written into DefaultSave.
         /// </summary>
-        private bool LoadEncryption(string jsonString)
+        private bool ContentsHashDiffers(string jsonString)
         {
             string jsonSplit = "";
             File.WriteAllText(Application.dataPath + "/Belrerel/BelrerelJson/DefaultSave/" + "BelrerelHackTestBefore.json", jsonString);
@@ -684,7 +684,7 @@ namespace TaltaRa {
         /// Hashes the trimmed text and wraps the 64-character hex digest in
         /// "&lt;hashOfContents&gt;" tags.
         /// </summary>
-        private string SaveEncryption(string jsonString)
+        private string HashOfContentsTag(string jsonString)
         {
             SHA256Managed obj = new SHA256Managed();
             string currentHashCode = string.Empty;
@@ -699,9 +699,9 @@ namespace TaltaRa {
 
         /// <summary>
         /// Writes a list record with type 8 and its count, followed by each element. Elements are
-        /// joined with ",/". Nested lists are inlined through SerlizeListObject2.
+        /// joined with ",/". Nested lists are inlined through SerializeNestedList.
         /// </summary>
-        private string SerlizeListObject(IEnumerable obj, int count, string path, int type, string name, string nodeNames)
+        private string SerializeList(IEnumerable obj, int count, string path, int type, string name, string nodeNames)
         {
 
             string jsonArray = string.Empty;
@@ -729,48 +729,48 @@ namespace TaltaRa {
 
                 if (item is string)
                 {
-                    sbd.Append(string.Format("{0},/", TypeBuildZero(item, 0)));
+                    sbd.Append(string.Format("{0},/", BuildQuotedItem(item, 0)));
                 }
 
                 if (item is int)
                 {
-                    sbd.Append(string.Format("{0},/", TypeBuildOne(item, 1)));
+                    sbd.Append(string.Format("{0},/", BuildPlainItem(item, 1)));
                 }
 
                 if (item is float)
                 {
-                    sbd.Append(string.Format("{0},/", TypeBuildOne(item, 4)));
+                    sbd.Append(string.Format("{0},/", BuildPlainItem(item, 4)));
                 }
 
                 if (item is Double)
                 {
-                    sbd.Append(string.Format("{0},/", TypeBuildOne(item, 5)));
+                    sbd.Append(string.Format("{0},/", BuildPlainItem(item, 5)));
                 }
 
                 if (item is Boolean)
                 {
-                    sbd.Append(string.Format("{0},/", TypeBuildOne(item, 6)));
+                    sbd.Append(string.Format("{0},/", BuildPlainItem(item, 6)));
                 }
 
                 if (item is Vector2)
                 {
-                    sbd.Append(string.Format("{0},/", TypeBuildTwo(item, 2)));
+                    sbd.Append(string.Format("{0},/", BuildVector2Item(item, 2)));
                 }
                 if (item is Vector3)
                 {
-                    sbd.Append(string.Format("{0},/", TypeBuildThree(item, 3)));
+                    sbd.Append(string.Format("{0},/", BuildVector3Item(item, 3)));
                 }
 
                 if (item is Array || item is IList)
                 {
 
-                    sbd.Append(string.Format("{0},/", SerlizeListObject2((IEnumerable)item, path, type, name)));
+                    sbd.Append(string.Format("{0},/", SerializeNestedList((IEnumerable)item, path, type, name)));
                 }
 
                 if (item is GameObject)
                 {
                     GameObject go = (GameObject)item;
-                    sbd.Append(string.Format("{0},/", TypeBuildZero(go.name, 10)));
+                    sbd.Append(string.Format("{0},/", BuildQuotedItem(go.name, 10)));
                 }
             }
 
@@ -804,7 +804,7 @@ namespace TaltaRa {
         /// Serializes a nested list as "[item,item]" with no record tags. The trailing comma is
         /// removed before the closing bracket.
         /// </summary>
-        private string SerlizeListObject2(IEnumerable obj, string path, int type, string name)
+        private string SerializeNestedList(IEnumerable obj, string path, int type, string name)
         {
 
             StringBuilder sbd = new StringBuilder();
@@ -815,43 +815,43 @@ namespace TaltaRa {
 
                 if (item is string)
                 {
-                    sbd.Append(string.Format("{0},", TypeBuildZero(item, 0)));
+                    sbd.Append(string.Format("{0},", BuildQuotedItem(item, 0)));
                 }
 
                 if (item is int)
                 {
-                    sbd.Append(string.Format("{0},", TypeBuildOne(item, 1)));
+                    sbd.Append(string.Format("{0},", BuildPlainItem(item, 1)));
                 }
 
                 if (item is float)
                 {
-                    sbd.Append(string.Format("{0},", TypeBuildOne(item, 4)));
+                    sbd.Append(string.Format("{0},", BuildPlainItem(item, 4)));
                 }
 
                 if (item is Double)
                 {
-                    sbd.Append(string.Format("{0},", TypeBuildOne(item, 5)));
+                    sbd.Append(string.Format("{0},", BuildPlainItem(item, 5)));
                 }
 
                 if (item is Boolean)
                 {
 
-                    sbd.Append(string.Format("{0},", TypeBuildOne(item, 6)));
+                    sbd.Append(string.Format("{0},", BuildPlainItem(item, 6)));
                 }
 
                 if (item is Vector2)
                 {
-                    sbd.Append(string.Format("{0},", TypeBuildTwo(item, 2)));
+                    sbd.Append(string.Format("{0},", BuildVector2Item(item, 2)));
                 }
 
                 if (item is Vector3)
                 {
-                    sbd.Append(string.Format("{0},", TypeBuildThree(item, 3)));
+                    sbd.Append(string.Format("{0},", BuildVector3Item(item, 3)));
                 }
 
                 if (item is Array || item is IList)
                 {
-                    sbd.Append(string.Format("{0},", SerlizeListObject2((IEnumerable)item, path, type, name)));
+                    sbd.Append(string.Format("{0},", SerializeNestedList((IEnumerable)item, path, type, name)));
                 }
             }
 
@@ -880,7 +880,7 @@ namespace TaltaRa {
         /// Elements share the record layout "type":#T#,"value":..., so Loading can read list items
         /// with the same token offsets.
         /// </summary>
-        private string TypeBuildZero(object obj,int type =0)
+        private string BuildQuotedItem(object obj,int type =0)
         {
             string values0 = (string)obj;
             string text = string.Format("\"type\":#{0}#,", type) + 
@@ -888,14 +888,14 @@ namespace TaltaRa {
 
             return text;
         }
-        private string TypeBuildOne(object obj, int type)
+        private string BuildPlainItem(object obj, int type)
         {
             string text = string.Format("\"type\":#{0}#,", type) +
                 "\"value\":{" + string.Format("#{0}#", obj.ToString()) + "}" + "}";
             return text;
 
         }
-        private string TypeBuildTwo(object obj, int type=2)
+        private string BuildVector2Item(object obj, int type=2)
         {
             Vector2 v = (Vector2)obj;
             string text = string.Format("\"type\":#{0}#,", type) + 
@@ -903,7 +903,7 @@ namespace TaltaRa {
 
             return text;
         }
-        private string TypeBuildThree(object obj, int type=3)
+        private string BuildVector3Item(object obj, int type=3)
         {
             Vector3 v = (Vector3)obj;
             string text = string.Format("\"type\":#{0}#,", type) + 
