@@ -223,7 +223,7 @@ namespace TaltaRa {
 
                 // The name port's value is used as the record key. It is combined with the group
                 // below as "group_name".
-                var values = flow.GetValue<object>(name);
+                var key = flow.GetValue<object>(name);
                 if (jsonString.Length > 0)
                 {
                     // Every field value is written wrapped in '#', so after the split the odd
@@ -236,8 +236,8 @@ namespace TaltaRa {
                     // the key is treated as the record's name field.
                     for (int a = 1; a < jsonArray.Length; a += 2)
                     {
-                        string nws = nn + "_" + values.ToString();
-                        if (jsonArray[a].Equals(nws))
+                        string recordName = nn + "_" + key.ToString();
+                        if (jsonArray[a].Equals(recordName))
                         {
 
                             // The token at a+2 is the record's type code: 0 string, 1 int, 2
@@ -290,10 +290,10 @@ namespace TaltaRa {
                             // A prefab is stored by name and resolved as list items are, below.
                             if (int.Parse(jsonArray[a + 2]) == 10)
                             {
-                                string values10 = jsonArray[a + 4].Replace("\"", "");
-                                if (Resources.Load(values10, typeof(GameObject)))
+                                string prefabName = jsonArray[a + 4].Replace("\"", "");
+                                if (Resources.Load(prefabName, typeof(GameObject)))
                                 {
-                                    flow.SetValue(argumentsOut[i], Resources.Load(values10, typeof(GameObject)));
+                                    flow.SetValue(argumentsOut[i], Resources.Load(prefabName, typeof(GameObject)));
                                 }
                                 else
                                 {
@@ -329,16 +329,16 @@ namespace TaltaRa {
 
                                     if (int.Parse(dataType) == 2)
                                     {
-                                        var dataStrs= jsonArray[a + 10 + x * 4 + extra];
-                                        Vector2 vector2 = new Vector2(float.Parse(dataStr), float.Parse(dataStrs));
+                                        var dataStrY= jsonArray[a + 10 + x * 4 + extra];
+                                        Vector2 vector2 = new Vector2(float.Parse(dataStr), float.Parse(dataStrY));
                                         array.Add(vector2);
                                         extra += 2;
                                     }
                                     if (int.Parse(dataType) == 3)
                                     {
-                                       var dataStrs = jsonArray[a + 10 + x * 4 + extra];
-                                        var dataStrss = jsonArray[a + 12 + x * 4 + extra];
-                                        Vector3 vector3 = new Vector3(float.Parse(dataStr), float.Parse(dataStrs), float.Parse(dataStrss));
+                                       var dataStrY = jsonArray[a + 10 + x * 4 + extra];
+                                        var dataStrZ = jsonArray[a + 12 + x * 4 + extra];
+                                        Vector3 vector3 = new Vector3(float.Parse(dataStr), float.Parse(dataStrY), float.Parse(dataStrZ));
                                         array.Add(vector3);
                                         extra += 4;
                                     }
@@ -364,10 +364,10 @@ namespace TaltaRa {
                                     // skipped.
                                     if(int.Parse(dataType) == 10)
                                     {
-                                        string dataStrs = dataStr.Replace("\"", "");
-                                        if (Resources.Load(dataStrs, typeof(GameObject)))
+                                        string prefabName = dataStr.Replace("\"", "");
+                                        if (Resources.Load(prefabName, typeof(GameObject)))
                                         {
-                                            array.Add(Resources.Load(dataStrs, typeof(GameObject)));
+                                            array.Add(Resources.Load(prefabName, typeof(GameObject)));
                                         }
                                         else
                                         {
