@@ -523,55 +523,55 @@ namespace TaltaRa {
 
                 string nam = flow.GetValue<string>(theNames[i]);
 
-                string nam2 = nn + "_" + nam;
+                string recordName = nn + "_" + nam;
 
                 // The type checks are independent ifs, so a value matching none of them keeps the
                 // previous argument's output. For the first argument, output stays empty.
                 if (values is Vector2)
                 {
-                    output = BuildJson(values, pt, 2, nam2, nn);
+                    output = BuildJson(values, pt, 2, recordName, nn);
                 }
                 if (values is Vector3)
                 {
-                    output = BuildJson(values, pt, 3, nam2, nn);   
+                    output = BuildJson(values, pt, 3, recordName, nn);   
                 }
                 if (values is string)
                 {
-                    output = BuildJson(values, pt, 0, nam2,nn);
+                    output = BuildJson(values, pt, 0, recordName,nn);
                 }
                 if (values is Array || values is IList || values is AotList || values is ArrayList)
                 {
                     IList arrays = (IList)values;
 
-                    output = SerializeList((IEnumerable)values, arrays.Count, pt, 8, nam2, nn);
+                    output = SerializeList(arrays, arrays.Count, pt, 8, recordName, nn);
                 }
                 if (values is GameObject)
                 {
-                    output = BuildJson(values, pt, 10, nam2, nn);
+                    output = BuildJson(values, pt, 10, recordName, nn);
                 }
                 if (values is bool)
                 {
-                    output = BuildJson(values, pt, 6, nam2, nn);
+                    output = BuildJson(values, pt, 6, recordName, nn);
                 }
                 if (values is float)
                 {
-                    output = BuildJson(values, pt, 4, nam2, nn);
+                    output = BuildJson(values, pt, 4, recordName, nn);
                 }
                 if (values is double)
                 {
-                    output = BuildJson(values, pt, 5, nam2, nn);
+                    output = BuildJson(values, pt, 5, recordName, nn);
                 }
                 if (values is int)
                 {
-                    output = BuildJson(values, pt, 1, nam2, nn);
+                    output = BuildJson(values, pt, 1, recordName, nn);
                 }
 
                 // The file is re-read before each replace, so that a record written for an earlier
                 // argument in this same call is kept.
-                if (Regex.IsMatch(jsonString, "<" + Regex.Escape(nam2) + ">"))
+                if (Regex.IsMatch(jsonString, "<" + Regex.Escape(recordName) + ">"))
                 {
                     
-                    string str = "<" + Regex.Escape(nam2) +">(.*?)</"+ Regex.Escape(nam2) + ">";
+                    string recordPattern = "<" + Regex.Escape(recordName) +">(.*?)</"+ Regex.Escape(recordName) + ">";
                     using (StreamReader sr = new StreamReader(pt, Encoding.UTF8))
                     {
                         jsonString = sr.ReadToEnd();
@@ -579,24 +579,24 @@ namespace TaltaRa {
 
                     // Singleline lets ".*?" cross line breaks. The lazy match replaces only the
                     // first record body.
-                    jsonString = Regex.Replace(jsonString, str, m => output, RegexOptions.Singleline);
+                    jsonString = Regex.Replace(jsonString, recordPattern, m => output, RegexOptions.Singleline);
                         File.WriteAllText(pt, jsonString);
                 }else
                 {
                     // The record is appended after the group's current body, just before "</nn>".
                     if(Regex.IsMatch(jsonString, "<" + Regex.Escape(nn) + ">"))
                     {
-                        Regex rg = new Regex("<" + Regex.Escape(nn) + ">(.*?)</" + Regex.Escape(nn) + ">", RegexOptions.Singleline);
+                        Regex groupRegex = new Regex("<" + Regex.Escape(nn) + ">(.*?)</" + Regex.Escape(nn) + ">", RegexOptions.Singleline);
                         
-                        string matchedText = rg.Match(jsonString).Groups[1].ToString();
-                        string str = "<" + Regex.Escape(nn) + ">(.*?)</" + Regex.Escape(nn) + ">";
-                        string str2 = "<" + nn + ">" + matchedText + output + "</" + nn+ ">";
+                        string matchedText = groupRegex.Match(jsonString).Groups[1].ToString();
+                        string groupPattern = "<" + Regex.Escape(nn) + ">(.*?)</" + Regex.Escape(nn) + ">";
+                        string groupText = "<" + nn + ">" + matchedText + output + "</" + nn+ ">";
                             using (StreamReader sr = new StreamReader(pt, Encoding.UTF8))
                             {
                                 jsonString = sr.ReadToEnd();
                             }
 
-                            jsonString = Regex.Replace(jsonString, str, m => str2, RegexOptions.Singleline);
+                            jsonString = Regex.Replace(jsonString, groupPattern, m => groupText, RegexOptions.Singleline);
 
                             File.WriteAllText(pt, jsonString);
                     }
