@@ -640,9 +640,8 @@ namespace TaltaRa {
 
             if (Regex.IsMatch(jsonString, "<hashOfContents>"))
             {
-                string str = "<hashOfContents>(.*?)</hashOfContents>";
-                string str2 = string.Empty;
-                jsonSplit = Regex.Replace(jsonString, str, str2, RegexOptions.Singleline);
+                string hashPattern = "<hashOfContents>(.*?)</hashOfContents>";
+                jsonSplit = Regex.Replace(jsonString, hashPattern, string.Empty, RegexOptions.Singleline);
             }
             else
             {
@@ -650,33 +649,22 @@ namespace TaltaRa {
             }
 
 
-            Regex rg = new Regex("<hashOfContents>(.*?)</hashOfContents>");
+            Regex hashRegex = new Regex("<hashOfContents>(.*?)</hashOfContents>");
 
-            string matchedText = rg.Match(jsonString).Groups[1].ToString();
+            string matchedText = hashRegex.Match(jsonString).Groups[1].ToString();
 
-            string sha256ed = jsonSplit;
-            File.WriteAllText(Application.dataPath + "/Belrerel/BelrerelJson/DefaultSave/" + "BelrerelHackTest.json", sha256ed);
+            File.WriteAllText(Application.dataPath + "/Belrerel/BelrerelJson/DefaultSave/" + "BelrerelHackTest.json", jsonSplit);
 
-            SHA256Managed obj = new SHA256Managed();
+            SHA256Managed sha256 = new SHA256Managed();
             string currentHashCode = string.Empty;
             // Each of the 32 SHA-256 bytes becomes two lowercase hex characters, giving 64
             // characters in total.
-            foreach (byte hashCode in obj.ComputeHash(Encoding.UTF8.GetBytes(sha256ed), 0, Encoding.UTF8.GetByteCount(sha256ed)))
+            foreach (byte hashCode in sha256.ComputeHash(Encoding.UTF8.GetBytes(jsonSplit), 0, Encoding.UTF8.GetByteCount(jsonSplit)))
             {
                 currentHashCode += hashCode.ToString("x2");
             }
 
-            bool jsonHackorNot = false;
-            if (matchedText == currentHashCode)
-            {
-                jsonHackorNot = false;
-            }
-            else
-            {
-                jsonHackorNot = true;
-            }
-
-            return jsonHackorNot;
+            return matchedText != currentHashCode;
 
         }
 
@@ -686,15 +674,14 @@ namespace TaltaRa {
         /// </summary>
         private string HashOfContentsTag(string jsonString)
         {
-            SHA256Managed obj = new SHA256Managed();
+            SHA256Managed sha256 = new SHA256Managed();
             string currentHashCode = string.Empty;
-            foreach (byte hashCode in obj.ComputeHash(Encoding.UTF8.GetBytes(jsonString.Trim()), 0, Encoding.UTF8.GetByteCount(jsonString.Trim())))
+            foreach (byte hashCode in sha256.ComputeHash(Encoding.UTF8.GetBytes(jsonString.Trim()), 0, Encoding.UTF8.GetByteCount(jsonString.Trim())))
             {
                 currentHashCode += hashCode.ToString("x2");
             }
 
-            currentHashCode = "<hashOfContents>" + currentHashCode + "</hashOfContents>";
-            return currentHashCode;
+            return "<hashOfContents>" + currentHashCode + "</hashOfContents>";
         }
 
         /// <summary>
