@@ -691,25 +691,25 @@ namespace TaltaRa {
         private string SerializeList(IEnumerable obj, int count, string path, int type, string name, string nodeNames)
         {
 
-            string jsonArray = string.Empty;
+            string jsonString = string.Empty;
 
             if (File.Exists(path))
             {
-                jsonArray = File.ReadAllText(path);
+                jsonString = File.ReadAllText(path);
             }
 
             // The name field ends in "#\"," so that the name is a '#'-wrapped token that Loading
             // can match exactly.
             string head = "<" + name + ">{" + string.Format("\"name\":#{0}#\",", name);
 
-            string type2 = string.Format("\"type\":#{0}#,", type);
+            string typeField = string.Format("\"type\":#{0}#,", type);
 
-            string count2 = string.Format("\"count\":#{0}#", count);
+            string countField = string.Format("\"count\":#{0}#", count);
 
 
             StringBuilder sbd = new StringBuilder();
             sbd.Append("[");
-            sbd.Append(head + type2 + count2);
+            sbd.Append(head + typeField + countField);
             foreach (object item in obj)
             {
 
@@ -774,7 +774,7 @@ namespace TaltaRa {
 
             string text = sbd.ToString();
 
-            if (jsonArray.Length > 0)
+            if (jsonString.Length > 0)
             {
                 nodeStringBuild.Append(sbd.ToString());
                 return text;
@@ -853,7 +853,7 @@ namespace TaltaRa {
 
         public IList Create(Flow flow)
         {
-            return (IList)new AotList();
+            return new AotList();
         }
 
         /// <summary>
