@@ -589,14 +589,13 @@ namespace TaltaRa {
                         Regex groupRegex = new Regex("<" + Regex.Escape(nn) + ">(.*?)</" + Regex.Escape(nn) + ">", RegexOptions.Singleline);
                         
                         string matchedText = groupRegex.Match(jsonString).Groups[1].ToString();
-                        string groupPattern = "<" + Regex.Escape(nn) + ">(.*?)</" + Regex.Escape(nn) + ">";
                         string groupText = "<" + nn + ">" + matchedText + output + "</" + nn+ ">";
                             using (StreamReader sr = new StreamReader(pt, Encoding.UTF8))
                             {
                                 jsonString = sr.ReadToEnd();
                             }
 
-                            jsonString = Regex.Replace(jsonString, groupPattern, m => groupText, RegexOptions.Singleline);
+                            jsonString = groupRegex.Replace(jsonString, m => groupText);
 
                             File.WriteAllText(pt, jsonString);
                     }
